@@ -76,7 +76,7 @@ namespace Quest.PowerGUI
 
             if (properties == null)
             {
-                properties = settings.Serialize(new ContainerItem<string>("Properties"));
+                properties = settings.Serialize<IContainer>(new ContainerItem<string>("Properties"));
                 properties.ID = SettingsManager.ID_PROPERTIESPART;
                 settings.Configuration.Items.Add(properties);
             }
@@ -124,7 +124,8 @@ namespace Quest.PowerGUI
                 container = new ContainerItem<string>();
                 container.ID = item.ID;
                 container.ParentID = SettingsManager.ID_PROPERTIESPART.ToString();
-                properties.Items.Add(settings.Serialize(container));
+                container = settings.Serialize(container);
+                properties.Items.Add(container);
             }
             else
             {

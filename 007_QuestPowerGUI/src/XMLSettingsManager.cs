@@ -275,6 +275,14 @@ namespace Quest.PowerGUI
             SaveConfiguration(file, x);
         }
 
+        public override IContainer Configuration
+        {
+            get
+            {
+                return m_Configuration;
+            }
+        }
+
         /// <summary>
         /// Gets the configuration item with the specified guid.
         /// </summary>

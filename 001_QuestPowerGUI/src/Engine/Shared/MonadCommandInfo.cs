@@ -1,9 +1,4 @@
 using System;
-using System.Management.Automation;
-using System.Management.Automation.Host;
-using System.Management.Automation.Runspaces;
-using System.Management.Automation.Provider;
-using System.Management.Automation.Internal;
 
 namespace Quest.PowerGUI.Engine.Shared
 {

@@ -1,5 +1,4 @@
 using System;
-using System.Management.Automation;
 
 namespace Quest.PowerGUI.Engine.Shared
 {

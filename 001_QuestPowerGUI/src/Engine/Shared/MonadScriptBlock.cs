@@ -238,7 +238,7 @@ namespace Quest.PowerGUI.Engine.Shared
                             // name "a".
                             var nameType = tmpString[0].Split(new char[] {'$'});
                             var type = string.Empty;
-                            var name = nameType[nameType.Length - 1];
+                            var name = nameType[nameType.Length - 1].Trim();
                             var value = string.Empty;
 
                             if (!string.IsNullOrEmpty(name))

@@ -26,7 +26,7 @@ namespace Quest.PowerGUI.Engine.Shared
 
             string[] tmp = path.Split(':');
             m_ClassName = tmp[1];
-            m_Namespace = tmp[0].Substring(tmp[0].LastIndexOf('\\'));
+            m_Namespace = tmp[0].Substring(tmp[0].IndexOf('\\', 2) + 1);
         }
 
         public WMIClass(ManagementClass wmiclass)

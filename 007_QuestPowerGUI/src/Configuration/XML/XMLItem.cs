@@ -240,5 +240,10 @@ namespace Quest.PowerGUI.Configuration.XML
     [Serializable]
     [XmlRoot("configuration")]
     public class XMLConfiguration : XMLContainer
-    {}
+    {
+        public static XMLConfiguration Open(string file)
+        {
+            return XMLSettingsManager.LoadConfiguration(file, null);
+        }
+    }
 }
