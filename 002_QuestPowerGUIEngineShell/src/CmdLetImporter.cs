@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using System.Management.Automation;
 using System.Management.Automation.Runspaces;
 using Quest.PowerGUI.Engine.Shared;
-using Quest.PowerGUI.Engine.Shared.WordsCompletion;
 
 namespace Quest.PowerGUI.Engine.Shell
 {

@@ -54,7 +54,7 @@ namespace Quest.PowerGUI.Engine.Shell
                     types["object"] = typeof(object);
                     types["array"] = typeof(Array);
                     types["hashtable"] = typeof(System.Collections.Hashtable);
-                    types["switch"] = typeof(bool);
+                    types["switch"] = typeof(System.Management.Automation.SwitchParameter);
                     s_LoadedTypes = types;
                 }
                 return s_LoadedTypes;

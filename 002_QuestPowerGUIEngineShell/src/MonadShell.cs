@@ -419,11 +419,11 @@ namespace Quest.PowerGUI.Engine.Shell
                 {
                     if (sb is MonadCommand)
                     {
-                        script = (string)(sb + sort);
+                        script = (string)(sb + sort + select);
                     }
                     else
                     {
-                        script = $"$s = {sb.AsVariable()};{Environment.NewLine}&$s {sb.GetParameters()}{(sort != null ? " | " + sort : string.Empty)}";
+                        script = $"$s = {sb.AsVariable()};{Environment.NewLine}&$s {sb.GetParameters()}{(sort != null ? " | " + sort : string.Empty)}{(select != null ? " | " + select : string.Empty)}";
                     }
                 }
                 return new MonadScriptBlock(script);

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using Quest.PowerGUI;
 using Quest.PowerGUI.Configuration.XML;
+using Quest.PowerGUI.Engine.Shell;
+using Quest.PowerGUI.Engine.Shell.Host;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -26,6 +28,20 @@ namespace Quest.PowerGUI.Tests
             XMLSettingsManager settings = new XMLSettingsManager();
             settings.Load();
             return settings;
+        }
+
+        /// <summary>
+        /// A shell set going on the settings, as the program does.
+        /// </summary>
+        public static MonadShell Shell(SettingsManager settings, MonadHostCallback callback)
+        {
+            if (MonadCommandFactory.GetCommand("get-pssnapin") == null)
+            {
+                CmdLetImporter.ImportCommands(settings);
+            }
+            MonadShell shell = new MonadShell(callback ?? (p => { }));
+            ((IHostPart)shell).Initialize(settings);
+            return shell;
         }
 
         public static string TempDir()

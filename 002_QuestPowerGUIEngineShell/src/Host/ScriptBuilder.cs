@@ -15,6 +15,7 @@ namespace Quest.PowerGUI.Engine.Shell.Host
         Promt = 0x0000,
         PromtForChoice = 0x0001,
         Write = 0x0002,
+        ReadAsSecureString = 0x0004,
     }
 }
 

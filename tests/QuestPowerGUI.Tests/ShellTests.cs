@@ -1,0 +1,179 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Threading;
+using Quest.PowerGUI.Engine.Shared;
+using Quest.PowerGUI.Engine.Shell;
+using Quest.PowerGUI.Engine.Shell.Commands;
+using Quest.PowerGUI.Engine.Shell.Host;
+using Xunit;
+
+namespace Quest.PowerGUI.Tests
+{
+    public class ShellTests
+    {
+        private static string Folder()
+        {
+            string dir = TestSettings.TempDir();
+            File.WriteAllText(Path.Combine(dir, "a1.txt"), "12345");
+            File.WriteAllText(Path.Combine(dir, "a2.log"), "1");
+            File.WriteAllText(Path.Combine(dir, "b.txt"), "123");
+            Directory.CreateDirectory(Path.Combine(dir, "a_dir"));
+            return dir;
+        }
+
+        private static List<object> Column(DataTable table, string name)
+        {
+            List<object> list = new List<object>();
+            foreach (DataRow row in table.Rows) list.Add(row[name]);
+            return list;
+        }
+
+        [Fact]
+        public void NodeChainRunsFilteredAndSorted()
+        {
+            string dir = Folder();
+            MonadCommand list = new MonadCommand("get-childitem");
+            list.Parameters.Add(new MonadCommandParameter("Path", dir));
+            NodeScriptItem files = new NodeScriptItem("files", NodeTypeEnum.Script, list);
+            files.Filters = new[] { new MonadFilter("$_.Name", "Like", "'a*'") };
+            NodeScriptItem noLogs = new NodeScriptItem("no logs", NodeTypeEnum.Script, new MonadScriptBlock("$input | where { $_.Name -notlike '*.log' }"));
+            MonadCommand sort = new MonadCommand("sort-object");
+            sort.Parameters.Add(new MonadCommandParameter("Property", "Name"));
+            sort.Parameters.Add(new MonadCommandSwitchParameter("Descending", true));
+
+            using (MonadShell shell = TestSettings.Shell(TestSettings.Fresh(), null))
+            {
+                DataTable table = ((IShellPart)shell).Invoke(ScriptBuilder.BuildScript(new[] { files, noLogs }) + sort);
+
+                Assert.Equal(new object[] { "a_dir", "a1.txt" }, Column(table, "Name"));
+                Assert.Contains("FullName", ColumnNames(table));
+                IList<MonadObject> objects = (IList<MonadObject>)table.ExtendedProperties[MonadShell.MonadObjectsKey];
+                Assert.IsType<DirectoryInfo>(objects[0].InternalObject.BaseObject);
+            }
+        }
+
+        private static List<string> ColumnNames(DataTable table)
+        {
+            List<string> names = new List<string>();
+            foreach (DataColumn c in table.Columns) names.Add(c.ColumnName);
+            return names;
+        }
+
+        private const string Script = "script_d932691f-e52d-4b18-82da-e9eef79aadf1";
+        private const string Input = "input_72dcfbbe-152c-4913-b337-996f7f227f24";
+        private const string Properties = "properties_e2026c5f-265d-4e7f-a102-7a765fa2bb21";
+        private const string Action = "action_442204e4-86b3-4caf-ab70-337829788360";
+        private const string Sorting = "sorting_19e37dd6-7a83-4778-9b02-acaeb3c1786b";
+        private const string Formatted = "formatted_c0060c3f-52a1-436f-b4b0-9cfb7c326505";
+        private const string Executed = "executed_767179cb-437c-4cbb-94a1-9f3cbbcaed03";
+        private const string Error = "error_9cfd4bef-a1e3-4b6d-90b9-0deabc6bd9aa";
+
+        /// <summary>
+        /// A part of its own on the message bus, receiving on the thread pool.
+        /// </summary>
+        private sealed class Listener : IDisposable
+        {
+            public readonly BlockingCollection<EnginePartEventArgs> Messages = new BlockingCollection<EnginePartEventArgs>();
+            public readonly MessageDispatcher Dispatcher;
+
+            public Listener()
+            {
+                Dispatcher = new MessageDispatcher(null, (s, e) => Messages.Add((EnginePartEventArgs)e), new SynchronizationContext());
+            }
+
+            public EnginePartEventArgs Next()
+            {
+                EnginePartEventArgs e;
+                Assert.True(Messages.TryTake(out e, 20000), "no message from the shell");
+                return e;
+            }
+
+            public void Dispose()
+            {
+                Dispatcher.Dispose();
+            }
+        }
+
+        [Fact]
+        public void MessageRunsScriptAndReportsStartedThenResults()
+        {
+            string dir = Folder();
+            MonadCommand sort = new MonadCommand("sort-object");
+            sort.Parameters.Add(new MonadCommandParameter("Property", "Length"));
+            using (MonadShell shell = TestSettings.Shell(TestSettings.Fresh(), null))
+            using (Listener part = new Listener())
+            {
+                part.Dispatcher.SendMessage(new HostPartEventArgs(new Dictionary<string, object>
+                {
+                    { Script, new MonadScriptBlock("get-childitem " + dir + " | where { $_.Name -like '*.*' }") },
+                    { Properties, new List<string> { "Name", "Length" } },
+                    { Sorting, sort },
+                    { Formatted, true }
+                }));
+
+                EnginePartEventArgs started = part.Next();
+                Assert.Equal(EngineStatusEnum.Started, started.Status);
+                Assert.Contains("select-object -property \"Name\",\"Length\"", (string)started.Data[Executed], StringComparison.OrdinalIgnoreCase);
+                EnginePartEventArgs done = part.Next();
+                Assert.Equal(EngineStatusEnum.Completed, done.Status);
+                DataTable table = (DataTable)done.Data[MonadCommandInvoker.ResultKey];
+                Assert.Equal(new List<string> { "Name", "Length" }, ColumnNames(table));
+                Assert.Equal(new object[] { "a2.log", "b.txt", "a1.txt" }, Column(table, "Name"));
+            }
+        }
+
+        [Fact]
+        public void ActionRunsOverInputAndFailuresAreReported()
+        {
+            string dir = Folder();
+            using (MonadShell shell = TestSettings.Shell(TestSettings.Fresh(), null))
+            using (Listener part = new Listener())
+            {
+                DataTable files = ((IShellPart)shell).Invoke(new MonadScriptBlock("get-childitem " + dir));
+                IList<MonadObject> input = (IList<MonadObject>)files.ExtendedProperties[MonadShell.MonadObjectsKey];
+
+                part.Dispatcher.SendMessage(new HostPartEventArgs(new Dictionary<string, object>
+                {
+                    { Script, new MonadScriptBlock("get-childitem " + dir) },
+                    { Input, input },
+                    { Action, new MonadScriptBlock("param($min = 2) $input | where { $_.Length -gt $min }") }
+                }));
+                Assert.Equal(EngineStatusEnum.Started, part.Next().Status);
+                Assert.Equal(new object[] { "a1.txt", "b.txt" }, Column((DataTable)part.Next().Data[MonadCommandInvoker.ResultKey], "Name"));
+
+                part.Dispatcher.SendMessage(new HostPartEventArgs(new Dictionary<string, object> { { Script, new MonadScriptBlock("no-such-command") } }));
+                Assert.Equal(EngineStatusEnum.Started, part.Next().Status);
+                EnginePartEventArgs error = part.Next();
+                Assert.Equal(EngineStatusEnum.Error, error.Status);
+                Assert.Contains("no-such-command", ((Exception)error.Data[Error]).Message);
+            }
+        }
+
+        [Fact]
+        public void NewMessageStopsTheRunningOne()
+        {
+            ManualResetEvent asked = new ManualResetEvent(false);
+            MonadHostCallback callback = p =>
+            {
+                asked.Set();
+                Thread.Sleep(Timeout.Infinite);
+            };
+            using (MonadShell shell = TestSettings.Shell(TestSettings.Fresh(), callback))
+            using (Listener part = new Listener())
+            {
+                part.Dispatcher.SendMessage(new HostPartEventArgs(new Dictionary<string, object> { { Script, new MonadScriptBlock("read-host") } }));
+                Assert.Equal(EngineStatusEnum.Started, part.Next().Status);
+                Assert.True(asked.WaitOne(20000));
+
+                part.Dispatcher.SendMessage(new HostPartEventArgs(new Dictionary<string, object> { { Script, new MonadScriptBlock("'next'") } }));
+
+                Assert.Equal(EngineStatusEnum.Stopped, part.Next().Status);
+                Assert.Equal(EngineStatusEnum.Started, part.Next().Status);
+                Assert.Equal(EngineStatusEnum.Completed, part.Next().Status);
+            }
+        }
+    }
+}
