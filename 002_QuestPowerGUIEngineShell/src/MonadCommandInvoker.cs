@@ -69,7 +69,7 @@ namespace Quest.PowerGUI.Engine.Shell.Commands
         }
 
         /// <summary>
-        /// A column per property of the objects (text and numbers fill the empty column); the
+        /// A column per property of the objects (text, numbers and enum values fill the empty column); the
         /// objects themselves go into the extended properties.
         /// </summary>
         public DataTable CreateTable(IList<MonadObject> objects)
@@ -80,7 +80,7 @@ namespace Quest.PowerGUI.Engine.Shell.Commands
             {
                 DataRow row = table.NewRow();
                 object value = obj.InternalObject.BaseObject;
-                if (value is string || value.GetType().IsPrimitive)
+                if (value is string || value is Enum || value.GetType().IsPrimitive)
                 {
                     AddColumn(table, MonadShell.EmptyColumnName);
                     row[MonadShell.EmptyColumnName] = value;

@@ -76,7 +76,7 @@ namespace Quest.PowerGUI
                                 {
                                     var manifest = Quest.PowerGUI.Configuration.XML.XMLConfiguration.Open(SettingsManager.UPDATE_MANIFEST);
                                     IContainer version = (IContainer)XMLSettingsManager.GetItem(SettingsManager.ID_VERSION, manifest);
-                                    Uri uri = new Uri(version.Items[0].Value);
+                                    Uri uri = new Uri((string)version.Items[0].Value);
 
                                     using (Process.Start(System.IO.Path.Combine(SettingsManager.LOCAL_FOLDER, SettingsManager.GetMsiName(version.Value))))
                                     {

@@ -286,12 +286,25 @@ namespace System.Management.Automation
 
         protected override void ProcessRecord()
         {
-            foreach (Process p in Process.GetProcesses().OrderBy(x => x.ProcessName, StringComparer.OrdinalIgnoreCase).ThenBy(x => x.Id))
+            // A process that ends while it is listed is left out.
+            foreach (Process p in Process.GetProcesses().Where(x => NameOf(x) != null).OrderBy(NameOf, StringComparer.OrdinalIgnoreCase).ThenBy(x => x.Id))
             {
-                if (Name == null || Name.Any(n => LanguagePrimitives.Like(p.ProcessName, n)))
+                if (Name == null || Name.Any(n => LanguagePrimitives.Like(NameOf(p), n)))
                 {
                     WriteObject(p);
                 }
+            }
+        }
+
+        private static string NameOf(Process p)
+        {
+            try
+            {
+                return p.ProcessName;
+            }
+            catch (InvalidOperationException)
+            {
+                return null;
             }
         }
     }

@@ -164,6 +164,7 @@ namespace System.Management.Automation
         {
             Scope scope = new Scope(this, caller, input);
             List<object> positional = new List<object>();
+            List<object> extra = new List<object>();
             HashSet<ParamDecl> bound = new HashSet<ParamDecl>();
             for (int i = 0; i < args.Count; i++)
             {
@@ -176,7 +177,9 @@ namespace System.Management.Automation
                 ParamDecl d = sb.Params.Find(x => x.Name.StartsWith(a.Name, StringComparison.OrdinalIgnoreCase));
                 if (d == null)
                 {
-                    throw new ParameterBindingException(string.Format("A parameter cannot be found that matches parameter name '{0}'.", a.Name));
+                    // A name the block does not declare goes to $args, as text.
+                    extra.Add("-" + a.Name);
+                    continue;
                 }
                 object value;
                 if (a.HasValue) value = Eval(a.Value, caller);
@@ -199,7 +202,8 @@ namespace System.Management.Automation
                     Bind(scope, d, d.Default != null ? Eval(d.Default, scope) : null);
                 }
             }
-            scope.Set("args", positional.ToArray());
+            extra.AddRange(positional);
+            scope.Set("args", extra.ToArray());
             return Execute(sb.Body, scope);
         }
 
