@@ -1,6 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Drawing;
+using System.Reflection;
+using Quest.PowerGUI.Engine.Base;
+using Quest.PowerGUI.Engine.Shared;
+using Quest.PowerGUI.UI.WinForm.Controls;
 using System.Windows.Forms;
 using Quest.PowerGUI.Engine.Shell;
 using Quest.PowerGUI.UI.WinForm;
@@ -54,25 +59,190 @@ namespace Quest.PowerGUI.Tests
             return null;
         }
 
-        [Fact]
-        public void ClickedNodeFillsTheGrid()
+        private static MonadShell ShellOf(MainForm main)
         {
-            XMLSettingsManager settings = TestSettings.Fresh();
-            CmdLetImporter.ImportCommands(settings);
+            return (MonadShell)typeof(MainForm).GetField("m_Shell", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
+        }
+
+        /// <summary>
+        /// A start as the program makes it: splash, catalogue, main window; on close the parts are
+        /// shut down and the settings and the catalogue saved.
+        /// </summary>
+        private static void Start(Func<MainForm, Func<bool>[]> steps)
+        {
+            XMLSettingsManager settings = new XMLSettingsManager();
+            settings.Load();
             using (HostFactory factory = HostFactory.Create(settings))
             {
-                MainForm main = (MainForm)factory.MainHost;
-                TreeView tree = Find<TreeView>(main);
-                DataGridView grid = Find<DataGridView>(main);
-                TextBox output = Find<TextBox>(main);
-                Drive(main,
-                    () => { tree.SelectedNode = Node(tree, "Processes"); return true; },
-                    () => grid.Rows.Count > 0 || output.Text.Length > 0);
-                Assert.Equal("", output.Text);
-                DataTable table = (DataTable)grid.DataSource;
-                Assert.Equal(new List<string> { "ProcessName", "Id", "WorkingSet64" }, Columns(table));
-                ((IHostPart)main).Shutdown();
+                using (new SplashScreen(factory.CreateSplashScreen))
+                {
+                    if (!MonadCommandFactory.LoadCommands(settings))
+                        CmdLetImporter.ImportCommands(settings);
+                    using (factory.Application)
+                    {
+                        MainForm main = (MainForm)factory.MainHost;
+                        Drive(main, steps(main));
+                        ((IHostPart)main).Shutdown();
+                        settings.Save();
+                    }
+                }
             }
+            MonadCommandFactory.SaveCommands(settings);
+        }
+
+        [Fact]
+        public void SizeSnapInsAndCatalogueAreKeptAcrossStarts()
+        {
+            SnapInTests.Register();
+            TestSettings.Fresh();
+            Start(main => new Func<bool>[]
+            {
+                () => Find<TreeView>(main).Nodes[0].Nodes.Count == 5 && Application.OpenForms.Count == 1,
+                () => { main.Size = new Size(700, 500); return ((IShellPart)ShellOf(main)).AddPSSnapIn("TestSnapIn"); }
+            });
+            Assert.True(MonadCommandFactory.LoadCommands(new XMLSettingsManager()));
+
+            DataTable greeting = null;
+            Start(main => new Func<bool>[]
+            {
+                () =>
+                {
+                    greeting = ((IShellPart)ShellOf(main)).Invoke(new MonadScriptBlock("get-greeting again"));
+                    return main.Size == new Size(700, 500);
+                }
+            });
+            Assert.Equal("Hello, again", greeting.Rows[0][MonadShell.EmptyColumnName]);
+        }
+
+        [Fact]
+        public void ClickedNodeShowsItsPropertiesSortedAndFiltered()
+        {
+            TestSettings.Fresh();
+            DataGridView grid = null;
+            List<object> names = new List<object>();
+            Start(main =>
+            {
+                TreeView tree = Find<TreeView>(main);
+                grid = Find<DataGridView>(main);
+                return new Func<bool>[]
+                {
+                    () => { tree.SelectedNode = Node(tree, "Processes"); return true; },
+                    () => grid.Rows.Count > 0,
+                    () =>
+                    {
+                        foreach (DataRow row in ((DataTable)grid.DataSource).Rows) names.Add(row["ProcessName"]);
+                        Assert.Equal(new List<string> { "ProcessName", "Id", "WorkingSet64" }, Columns((DataTable)grid.DataSource));
+                        tree.SelectedNode = Node(tree, "Processes").Nodes[0];
+                        return true;
+                    },
+                    () => grid.Rows.Count > 0
+                };
+            });
+            List<object> sorted = new List<object>(names);
+            sorted.Sort((x, y) => string.Compare((string)x, (string)y, StringComparison.OrdinalIgnoreCase));
+            Assert.Equal(sorted, names);
+            foreach (DataRow row in ((DataTable)grid.DataSource).Rows)
+            {
+                Assert.True((long)row["WorkingSet64"] > 50000000);
+            }
+        }
+
+        [Fact]
+        public void ActionRunsOverTheSelectedRows()
+        {
+            TestSettings.Fresh();
+            DataGridView grid = null;
+            List<object> lengths = new List<object>();
+            List<object> result = new List<object>();
+            Start(main =>
+            {
+                TreeView tree = Find<TreeView>(main);
+                grid = Find<DataGridView>(main);
+                return new Func<bool>[]
+                {
+                    () => { tree.SelectedNode = Node(tree, "Files"); return true; },
+                    () => grid.Rows.Count > 2,
+                    () =>
+                    {
+                        grid.ClearSelection();
+                        foreach (DataGridViewRow row in grid.Rows)
+                        {
+                            // Folders have no length.
+                            if (row.Cells["Length"].Value is long && lengths.Count < 2)
+                            {
+                                row.Selected = true;
+                                lengths.Add(row.Cells["Length"].Value);
+                            }
+                        }
+                        lengths.Sort((x, y) => ((long)y).CompareTo((long)x));
+                        ((ExecutableAction)Find<LinkLabel>(main.ActionsCtrl.Panels[0]).Tag).DoAction();
+                        return true;
+                    },
+                    () =>
+                    {
+                        if (grid.Rows.Count != 2) return false;
+                        result.Add(grid.Rows[0].Cells["Length"].Value);
+                        result.Add(grid.Rows[1].Cells["Length"].Value);
+                        return true;
+                    }
+                };
+            });
+            Assert.Equal(lengths, result);
+        }
+
+        private static Form Dialog()
+        {
+            return Application.OpenForms.Count > 1 ? Application.OpenForms[Application.OpenForms.Count - 1] : null;
+        }
+
+        private static bool Answer(string value, string button)
+        {
+            Form dialog = Dialog();
+            if (dialog == null) return false;
+            DataGridView fields = Find<DataGridView>(dialog);
+            fields.Rows[0].Cells[1].Value = value;
+            foreach (Control c in Find<FlowLayoutPanel>(dialog).Controls)
+            {
+                if (c.Text == button) ((Button)c).PerformClick();
+            }
+            return true;
+        }
+
+        [Fact]
+        public void PromptsAreAnsweredInDialogs()
+        {
+            TestSettings.Fresh();
+            DataGridView grid = null;
+            TextBox output = null;
+            bool masked = false;
+            Start(main =>
+            {
+                TreeView tree = Find<TreeView>(main);
+                grid = Find<DataGridView>(main);
+                output = Find<TextBox>(main);
+                return new Func<bool>[]
+                {
+                    () => { tree.SelectedNode = Node(tree, "Questions"); return true; },
+                    () => Answer("Alice", "OK"),
+                    () => Dialog() != null && Find<DataGridView>(Dialog()).Rows.Count == 1,
+                    () =>
+                    {
+                        masked = Find<DataGridView>(Dialog()).Rows[0].Cells[1] is PasswordCell;
+                        return Answer("pw", "OK");
+                    },
+                    () => grid.Rows.Count == 2,
+                    () =>
+                    {
+                        Assert.Equal(new object[] { "Alice", 2 }, new[] { grid.Rows[0].Cells[0].Value, grid.Rows[1].Cells[0].Value });
+                        tree.SelectedNode = Node(tree, "Stop a process");
+                        return true;
+                    },
+                    () => Answer("", "Cancel"),
+                    () => output.Text.Contains("stopped")
+                };
+            });
+            Assert.True(masked);
+            Assert.StartsWith("Please answer the questions.", output.Text);
         }
 
         private static List<string> Columns(DataTable table)

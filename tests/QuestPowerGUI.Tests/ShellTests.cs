@@ -8,6 +8,7 @@ using Quest.PowerGUI.Engine.Shared;
 using Quest.PowerGUI.Engine.Shell;
 using Quest.PowerGUI.Engine.Shell.Commands;
 using Quest.PowerGUI.Engine.Shell.Host;
+using Quest.PowerGUI.UI.WinForm;
 using Xunit;
 
 namespace Quest.PowerGUI.Tests
@@ -62,14 +63,14 @@ namespace Quest.PowerGUI.Tests
             return names;
         }
 
-        private const string Script = "script_d932691f-e52d-4b18-82da-e9eef79aadf1";
-        private const string Input = "input_72dcfbbe-152c-4913-b337-996f7f227f24";
-        private const string Properties = "properties_e2026c5f-265d-4e7f-a102-7a765fa2bb21";
-        private const string Action = "action_442204e4-86b3-4caf-ab70-337829788360";
-        private const string Sorting = "sorting_19e37dd6-7a83-4778-9b02-acaeb3c1786b";
-        private const string Formatted = "formatted_c0060c3f-52a1-436f-b4b0-9cfb7c326505";
+        private const string Script = MainForm.ScriptKey;
+        private const string Input = MainForm.InputKey;
+        private const string Properties = MainForm.PropertiesKey;
+        private const string Action = MainForm.ActionKey;
+        private const string Sorting = MainForm.SortingKey;
+        private const string Formatted = MainForm.FormattedKey;
         private const string Executed = "executed_767179cb-437c-4cbb-94a1-9f3cbbcaed03";
-        private const string Error = "error_9cfd4bef-a1e3-4b6d-90b9-0deabc6bd9aa";
+        private const string Error = MainForm.ErrorKey;
 
         /// <summary>
         /// A part of its own on the message bus, receiving on the thread pool.

@@ -9,7 +9,7 @@ namespace Quest.PowerGUI.Tests
 {
     public class SnapInTests
     {
-        private static void Register()
+        internal static void Register()
         {
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\PowerShell\1\PowerShellSnapIns\TestSnapIn"))
             {

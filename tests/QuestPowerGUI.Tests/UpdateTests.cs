@@ -29,5 +29,25 @@ namespace Quest.PowerGUI.Tests
             Assert.Equal(new Version(9, 1, 0, 0), info.ProductVersion);
             Assert.Equal("http://localhost/setup", info.UpdateUrl);
         }
+
+        [Fact]
+        public void UpdateOnCloseNeedsANewerManifestAndItsInstaller()
+        {
+            TestSettings.Fresh();
+            Assert.False(new XMLSettingsManager().UpdateOnClose);
+            XMLConfiguration manifest = XMLSettingsManager.LoadConfiguration(TestSettings.ShippedPath, null);
+            IItem version = XMLSettingsManager.GetItem(SettingsManager.ID_VERSION, manifest);
+            version.Value = "9.0.0.0";
+            XMLSettingsManager.SaveConfiguration(SettingsManager.UPDATE_MANIFEST, manifest);
+            Assert.False(new XMLSettingsManager().UpdateOnClose);
+
+            File.WriteAllText(Path.Combine(SettingsManager.LOCAL_FOLDER, SettingsManager.GetMsiName("9.0.0.0")), "");
+            Assert.True(new XMLSettingsManager().UpdateOnClose);
+
+            version.Value = "0.9.0.0";
+            XMLSettingsManager.SaveConfiguration(SettingsManager.UPDATE_MANIFEST, manifest);
+            File.WriteAllText(Path.Combine(SettingsManager.LOCAL_FOLDER, SettingsManager.GetMsiName("0.9.0.0")), "");
+            Assert.False(new XMLSettingsManager().UpdateOnClose);
+        }
     }
 }
