@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using Quest.PowerGUI.Engine.DataSources;
 using Quest.PowerGUI.Engine.Shared;
 
 namespace Quest.PowerGUI.ScriptEditor

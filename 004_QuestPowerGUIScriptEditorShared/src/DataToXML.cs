@@ -76,8 +76,8 @@ namespace Quest.PowerGUI.ScriptEditor.Shared
             // A new GUID name on each call puts every filled page in its own file, so the template
             // itself is never altered. File.Copy throws if the template is missing.
             string pathToFile = Guid.NewGuid().ToString() + EXTENSIONS_FILE;
-			File.Copy(path + templateName, path + pathToFile);
-            m_Path = path + pathToFile;
+			File.Copy(System.IO.Path.Combine(path, templateName), System.IO.Path.Combine(path, pathToFile));
+            m_Path = System.IO.Path.Combine(path, pathToFile);
             m_xmlDoc = new XmlDocument();
             // With no resolver, neither the document nor the reader fetches external DTDs or
             // entities while loading.

@@ -29,7 +29,11 @@ namespace Quest.PowerGUI.ScriptEditor.Shared
         /// <summary>
         /// Debug is the only member with no summary comment.
         /// </summary>
-        Debug = 3
+        Debug = 3,
+
+        ReadAsSecureString = 4,
+
+        ClearOutput = 5
     }
 
     /// <summary>

@@ -877,5 +877,53 @@ namespace Quest.PowerGUI.ScriptEditor.Shared.Properties {
                 return ResourceManager.GetString("SCRIPT_ERROR_MSG_LINE", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Back.
+        /// </summary>
+        internal static string HELP_MENU_ITEM_BACK {
+            get {
+                return ResourceManager.GetString("HELP_MENU_ITEM_BACK", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Help.
+        /// </summary>
+        internal static string HELP_MENU_ITEM_CAPTION {
+            get {
+                return ResourceManager.GetString("HELP_MENU_ITEM_CAPTION", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Next.
+        /// </summary>
+        internal static string HELP_MENU_ITEM_NEXT {
+            get {
+                return ResourceManager.GetString("HELP_MENU_ITEM_NEXT", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to –bnot Value.
+        ///   Binary not: Performs a bitwise NOT operation. 
+        ///   For example, –bnot 0 is -1..
+        /// </summary>
+        internal static string PS_OPERATOR_bnot {
+            get {
+                return ResourceManager.GetString("PS_OPERATOR_bnot", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to –not Condition.
+        ///   Logical not operator: Returns “true” if the condition is false..
+        /// </summary>
+        internal static string PS_OPERATOR_not {
+            get {
+                return ResourceManager.GetString("PS_OPERATOR_not", resourceCulture);
+            }
+        }
     }
 }

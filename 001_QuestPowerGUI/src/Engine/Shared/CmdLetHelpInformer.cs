@@ -190,8 +190,7 @@ namespace Quest.PowerGUI.Engine.Shared
                 links = new List<NavigationLinkInfo>();
                 foreach (NavigationLinkInfo link in this.RelatedLinks)
                 {
-                    // Only the link text is carried; NavigationLinkInfo holds nothing else.
-                    links.Add(new NavigationLinkInfo(link.LinkText));
+                    links.Add(new NavigationLinkInfo(link.LinkText, link.LinkDescription));
                 }
             }
 
@@ -401,10 +400,17 @@ namespace Quest.PowerGUI.Engine.Shared
     public class NavigationLinkInfo
     {
         private string m_LinkText;
+        private string m_LinkDescription;
 
         public NavigationLinkInfo(string linktext)
         {
             this.m_LinkText = linktext;
+        }
+
+        public NavigationLinkInfo(string linktext, string linkdescription)
+            : this(linktext)
+        {
+            this.m_LinkDescription = linkdescription;
         }
 
         public string LinkText
@@ -412,6 +418,14 @@ namespace Quest.PowerGUI.Engine.Shared
             get
             {
                 return this.m_LinkText;
+            }
+        }
+
+        public string LinkDescription
+        {
+            get
+            {
+                return this.m_LinkDescription;
             }
         }
     }
