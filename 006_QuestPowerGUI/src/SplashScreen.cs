@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Threading;
 
 namespace Quest.PowerGUI
@@ -14,14 +15,12 @@ namespace Quest.PowerGUI
         private readonly Thread m_Thread;
         private readonly ManualResetEvent m_Created = new ManualResetEvent(false);
         private IViewPart m_View;
-        private SynchronizationContext m_Context;
 
         public SplashScreen(Func<IViewPart> create)
         {
             m_Thread = new Thread(() =>
             {
                 m_View = create();
-                m_Context = SynchronizationContext.Current;
                 m_Created.Set();
                 m_View.Show();
             });
@@ -43,13 +42,28 @@ namespace Quest.PowerGUI
             }
         }
 
+        /// <summary>
+        /// Hides the view on its own thread, once the view can take calls from others.
+        /// </summary>
         public void Dispose()
         {
             s_Current = null;
             m_Created.WaitOne();
+            ISynchronizeInvoke view = m_View as ISynchronizeInvoke;
+            while (view != null && m_Thread.IsAlive && !view.InvokeRequired)
+            {
+                Thread.Sleep(20);
+            }
             if (m_Thread.IsAlive)
             {
-                m_Context.Send(state => m_View.Hide(), null);
+                if (view != null)
+                {
+                    view.Invoke(new Action(m_View.Hide), null);
+                }
+                else
+                {
+                    m_View.Hide();
+                }
                 m_Thread.Join();
             }
         }

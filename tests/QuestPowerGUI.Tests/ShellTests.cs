@@ -73,7 +73,18 @@ namespace Quest.PowerGUI.Tests
         private const string Error = MainForm.ErrorKey;
 
         /// <summary>
-        /// A part of its own on the message bus, receiving on the thread pool.
+        /// Delivers on the sending thread, so messages arrive in the order they were sent.
+        /// </summary>
+        private sealed class InOrder : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                d(state);
+            }
+        }
+
+        /// <summary>
+        /// A part of its own on the message bus.
         /// </summary>
         private sealed class Listener : IDisposable
         {
@@ -82,7 +93,7 @@ namespace Quest.PowerGUI.Tests
 
             public Listener()
             {
-                Dispatcher = new MessageDispatcher(null, (s, e) => Messages.Add((EnginePartEventArgs)e), new SynchronizationContext());
+                Dispatcher = new MessageDispatcher(null, (s, e) => Messages.Add((EnginePartEventArgs)e), new InOrder());
             }
 
             public EnginePartEventArgs Next()
