@@ -168,10 +168,11 @@ namespace Quest.PowerGUI.Tests
         public void NewMessageStopsTheRunningOne()
         {
             ManualResetEvent asked = new ManualResetEvent(false);
+            // The script keeps busy until it is stopped.
             MonadHostCallback callback = p =>
             {
                 asked.Set();
-                Thread.Sleep(Timeout.Infinite);
+                while (true) Thread.SpinWait(1000);
             };
             using (MonadShell shell = TestSettings.Shell(TestSettings.Fresh(), callback))
             using (Listener part = new Listener())
