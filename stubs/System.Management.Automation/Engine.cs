@@ -44,7 +44,7 @@ namespace System.Management.Automation
                     return value;
                 }
             }
-            return Context.Globals.TryGetValue(name, out value) ? value : null;
+            return null;
         }
 
         public void Set(string name, object value)
@@ -106,7 +106,7 @@ namespace System.Management.Automation
             Scope scope = new Scope(this, caller, null);
             scope.Set("_", dollarUnder);
             List<object> output = Execute(sb.Body, scope);
-            return output.Count == 1 ? output[0] : output.ToArray();
+            return Single(output);
         }
 
         private List<object> Execute(List<Statement> body, Scope scope)

@@ -131,7 +131,7 @@ namespace Quest.PowerGUI.Tests
                     () =>
                     {
                         foreach (DataRow row in ((DataTable)grid.DataSource).Rows) names.Add(row["ProcessName"]);
-                        Assert.Equal(new List<string> { "ProcessName", "Id", "WorkingSet64" }, Columns((DataTable)grid.DataSource));
+                        Assert.Equal(new List<string> { "ProcessName", "Id", "WorkingSet64" }, TestSettings.Columns((DataTable)grid.DataSource));
                         tree.SelectedNode = Node(tree, "Processes").Nodes[0];
                         return true;
                     },
@@ -243,13 +243,6 @@ namespace Quest.PowerGUI.Tests
             });
             Assert.True(masked);
             Assert.StartsWith("Please answer the questions.", output.Text);
-        }
-
-        private static List<string> Columns(DataTable table)
-        {
-            List<string> names = new List<string>();
-            foreach (DataColumn c in table.Columns) names.Add(c.ColumnName);
-            return names;
         }
     }
 }

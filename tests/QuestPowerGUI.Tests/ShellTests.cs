@@ -50,17 +50,10 @@ namespace Quest.PowerGUI.Tests
                 DataTable table = ((IShellPart)shell).Invoke(ScriptBuilder.BuildScript(new[] { files, noLogs }) + sort);
 
                 Assert.Equal(new object[] { "a_dir", "a1.txt" }, Column(table, "Name"));
-                Assert.Contains("FullName", ColumnNames(table));
+                Assert.Contains("FullName", TestSettings.Columns(table));
                 IList<MonadObject> objects = (IList<MonadObject>)table.ExtendedProperties[MonadShell.MonadObjectsKey];
                 Assert.IsType<DirectoryInfo>(objects[0].InternalObject.BaseObject);
             }
-        }
-
-        private static List<string> ColumnNames(DataTable table)
-        {
-            List<string> names = new List<string>();
-            foreach (DataColumn c in table.Columns) names.Add(c.ColumnName);
-            return names;
         }
 
         private const string Script = MainForm.ScriptKey;
@@ -132,7 +125,7 @@ namespace Quest.PowerGUI.Tests
                 EnginePartEventArgs done = part.Next();
                 Assert.Equal(EngineStatusEnum.Completed, done.Status);
                 DataTable table = (DataTable)done.Data[MonadCommandInvoker.ResultKey];
-                Assert.Equal(new List<string> { "Name", "Length" }, ColumnNames(table));
+                Assert.Equal(new List<string> { "Name", "Length" }, TestSettings.Columns(table));
                 Assert.Equal(new object[] { "a2.log", "b.txt", "a1.txt" }, Column(table, "Name"));
             }
         }

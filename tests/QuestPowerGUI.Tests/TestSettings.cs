@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using Quest.PowerGUI;
 using Quest.PowerGUI.Configuration.XML;
@@ -42,6 +44,13 @@ namespace Quest.PowerGUI.Tests
             MonadShell shell = new MonadShell(callback ?? (p => { }));
             ((IHostPart)shell).Initialize(settings);
             return shell;
+        }
+
+        public static List<string> Columns(DataTable table)
+        {
+            List<string> names = new List<string>();
+            foreach (DataColumn c in table.Columns) names.Add(c.ColumnName);
+            return names;
         }
 
         public static string TempDir()
