@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
+using System.IO;
 using System.Reflection;
 using Quest.PowerGUI.Engine.Base;
 using Quest.PowerGUI.Engine.Shared;
@@ -147,47 +148,106 @@ namespace Quest.PowerGUI.Tests
             }
         }
 
+        private static ExecutableAction PaneAction(MainForm main, string caption)
+        {
+            foreach (DropDownPanelCtrl panel in main.ActionsCtrl.Panels)
+            {
+                foreach (Control part in panel.Controls)
+                {
+                    foreach (Control c in part.Controls)
+                    {
+                        if (c is LinkLabel && c.Text == caption) return (ExecutableAction)c.Tag;
+                    }
+                }
+            }
+            return null;
+        }
+
         [Fact]
-        public void ActionRunsOverTheSelectedRows()
+        public void ActionRunsOverTheSelectedRowsAndToolOnItsOwn()
         {
             TestSettings.Fresh();
+            string dir = TestSettings.TempDir();
+            File.WriteAllText(Path.Combine(dir, "a.txt"), "123456");
+            File.WriteAllText(Path.Combine(dir, "b.txt"), "12345678901");
+            File.WriteAllText(Path.Combine(dir, "c.csv"), "12345");
+            string cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = dir;
             DataGridView grid = null;
-            List<object> lengths = new List<object>();
             List<object> result = new List<object>();
-            Start(main =>
+            object policy = null;
+            int expected = -1;
+            try
             {
-                TreeView tree = Find<TreeView>(main);
-                grid = Find<DataGridView>(main);
-                return new Func<bool>[]
+                Start(main =>
                 {
-                    () => { tree.SelectedNode = Node(tree, "Files"); return true; },
-                    () => grid.Rows.Count > 2,
-                    () =>
+                    TreeView tree = Find<TreeView>(main);
+                    grid = Find<DataGridView>(main);
+                    return new Func<bool>[]
                     {
-                        grid.ClearSelection();
-                        foreach (DataGridViewRow row in grid.Rows)
+                        () => { tree.SelectedNode = Node(tree, "Files"); return true; },
+                        () => grid.Rows.Count == 3,
+                        () =>
                         {
-                            // Folders have no length.
-                            if (row.Cells["Length"].Value is long && lengths.Count < 2)
-                            {
-                                row.Selected = true;
-                                lengths.Add(row.Cells["Length"].Value);
-                            }
+                            // Neither the rows' order nor its reverse is the largest-first one.
+                            grid.SelectAll();
+                            PaneAction(main, "Largest first").DoAction();
+                            return true;
+                        },
+                        () => grid.Rows.Count == 3 && (string)grid.Rows[0].Cells["Name"].Value == "b.txt",
+                        () =>
+                        {
+                            foreach (DataGridViewRow row in grid.Rows) result.Add(row.Cells["Name"].Value);
+                            PaneAction(main, "Execution policy").DoAction();
+                            return true;
+                        },
+                        () => grid.Rows.Count == 1,
+                        () =>
+                        {
+                            policy = grid.Rows[0].Cells[0].Value;
+                            expected = (int)((IShellPart)ShellOf(main)).GetExecutionPolicy();
+                            return true;
                         }
-                        lengths.Sort((x, y) => ((long)y).CompareTo((long)x));
-                        ((ExecutableAction)Find<LinkLabel>(main.ActionsCtrl.Panels[0]).Tag).DoAction();
-                        return true;
-                    },
-                    () =>
+                    };
+                });
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+            }
+            Assert.Equal(new object[] { "b.txt", "a.txt", "c.csv" }, result);
+            Assert.Equal(expected, Convert.ToInt32(policy));
+        }
+
+        [Fact]
+        public void WriteInAProfileShowsAndTheRestOfTheProfileRuns()
+        {
+            TestSettings.Fresh();
+            string path = MonadShell.GetProfilePath(MonadShell.SHELLID, true);
+            MonadShell.SetProfile(path, "write-host 'profile ran'\n$greeting = 'hello'\n");
+            TextBox output = null;
+            DataTable greeting = null;
+            try
+            {
+                Start(main =>
+                {
+                    output = Find<TextBox>(main);
+                    return new Func<bool>[]
                     {
-                        if (grid.Rows.Count != 2) return false;
-                        result.Add(grid.Rows[0].Cells["Length"].Value);
-                        result.Add(grid.Rows[1].Cells["Length"].Value);
-                        return true;
-                    }
-                };
-            });
-            Assert.Equal(lengths, result);
+                        () =>
+                        {
+                            greeting = ((IShellPart)ShellOf(main)).Invoke(new MonadScriptBlock("$greeting"));
+                            return true;
+                        }
+                    };
+                });
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+            Assert.StartsWith("profile ran", output.Text);
+            Assert.Equal("hello", greeting.Rows[0][MonadShell.EmptyColumnName]);
         }
 
         private static Form Dialog()

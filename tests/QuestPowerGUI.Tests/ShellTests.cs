@@ -77,22 +77,28 @@ namespace Quest.PowerGUI.Tests
         }
 
         /// <summary>
-        /// A part of its own on the message bus.
+        /// A part of its own on the message bus. A stopped worker may report with an interrupt still
+        /// pending, so receiving takes no lock or wait on the sending thread.
         /// </summary>
         private sealed class Listener : IDisposable
         {
-            public readonly BlockingCollection<EnginePartEventArgs> Messages = new BlockingCollection<EnginePartEventArgs>();
+            public readonly ConcurrentQueue<EnginePartEventArgs> Messages = new ConcurrentQueue<EnginePartEventArgs>();
             public readonly MessageDispatcher Dispatcher;
 
             public Listener()
             {
-                Dispatcher = new MessageDispatcher(null, (s, e) => Messages.Add((EnginePartEventArgs)e), new InOrder());
+                Dispatcher = new MessageDispatcher(null, (s, e) => Messages.Enqueue((EnginePartEventArgs)e), new InOrder());
             }
 
             public EnginePartEventArgs Next()
             {
                 EnginePartEventArgs e;
-                Assert.True(Messages.TryTake(out e, 20000), "no message from the shell");
+                DateTime deadline = DateTime.Now.AddSeconds(20);
+                while (!Messages.TryDequeue(out e))
+                {
+                    Assert.True(DateTime.Now < deadline, "no message from the shell");
+                    Thread.Sleep(10);
+                }
                 return e;
             }
 
@@ -161,11 +167,21 @@ namespace Quest.PowerGUI.Tests
         public void NewMessageStopsTheRunningOne()
         {
             ManualResetEvent asked = new ManualResetEvent(false);
-            // The script keeps busy until it is stopped.
+            // The script waits until it is aborted: it outlasts the interrupt, so the shell's abort,
+            // raised in the wait, is what stops it.
             MonadHostCallback callback = p =>
             {
                 asked.Set();
-                while (true) Thread.SpinWait(1000);
+                while (true)
+                {
+                    try
+                    {
+                        Thread.Sleep(Timeout.Infinite);
+                    }
+                    catch (ThreadInterruptedException)
+                    {
+                    }
+                }
             };
             using (MonadShell shell = TestSettings.Shell(TestSettings.Fresh(), callback))
             using (Listener part = new Listener())

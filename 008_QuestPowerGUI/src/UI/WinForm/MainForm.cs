@@ -104,7 +104,7 @@ namespace Quest.PowerGUI.UI.WinForm
             WinFormUtils.ApplyFormItemSettings(m_Dialogs.MainFormItem, this);
             AddNodes(m_Tree.Nodes, settings.Deserialize<NodeScriptItem>(settings[SettingsManager.ID_NAVIGATIONPART]).Items);
             m_Tree.ExpandAll();
-            m_Actions.LoadPanels((IContainer)settings[SettingsManager.ID_ACTIONPART], OnAction);
+            m_Actions.LoadPanels(settings.Deserialize<ScriptContainer>(settings[SettingsManager.ID_ACTIONPART]), OnAction);
         }
 
         void IHostPart.Shutdown()
@@ -264,11 +264,13 @@ namespace Quest.PowerGUI.UI.WinForm
         #region Host
 
         /// <summary>
-        /// Called on the shell's thread: the answer is given on the window's thread.
+        /// Called on the shell's thread: the answer is given on the window's thread. The profiles
+        /// run on the window's thread before it has a handle, and are answered at once.
         /// </summary>
         private void HostCallback(HostCallbackParameter p)
         {
-            Invoke(new Action<HostCallbackParameter>(Answer), p);
+            if (InvokeRequired) Invoke(new Action<HostCallbackParameter>(Answer), p);
+            else Answer(p);
         }
 
         private void Answer(HostCallbackParameter p)
