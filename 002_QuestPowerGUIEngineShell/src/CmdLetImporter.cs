@@ -344,12 +344,13 @@ namespace Quest.PowerGUI.Engine.Shell
 
                                 List<MonadCommandParameterInfo> parameters = new List<MonadCommandParameterInfo>(dict.Values);
 
-                                // PSSnapin is read unchecked. A command whose PSSnapin value is
-                                // null or not a PSSnapInInfo will throw here and end the whole
-                                // listing.
-                                bool isDefault = ((PSSnapInInfo) ps.Properties["PSSnapin"].Value).IsDefault;
+                                // A function, alias or module command has no snap-in: like the
+                                // script import, it is listed as not built in with an empty
+                                // snap-in name.
+                                PSSnapInInfo snapin = ps.Properties["PSSnapin"] != null ? ps.Properties["PSSnapin"].Value as PSSnapInInfo : null;
+                                bool isDefault = snapin != null && snapin.IsDefault;
                                 string name = ps.Properties["Name"].Value.ToString();
-                                string snapinName = ((PSSnapInInfo) ps.Properties["PSSnapin"].Value).Name;
+                                string snapinName = snapin != null ? snapin.Name : string.Empty;
                                 // Synopsis is also read unchecked, so a help object without a
                                 // Synopsis value throws.
                                 string synopsis = results[0].Properties["Synopsis"].Value.ToString();

@@ -56,10 +56,10 @@ namespace Quest.PowerGUI.Engine.Shell
 		{
 			get
 			{
-				// Property names are read once and cached, so later changes to the wrapped
+				// Property names are cached once read in full, so later changes to the wrapped
 				// object's members are not seen.
 				if(m_PropNames == null)
-					m_PropNames = GetPropertyNames().ToArray();
+					return GetPropertyNames().ToArray();
 				return m_PropNames;
 			}
 		}
@@ -82,6 +82,7 @@ namespace Quest.PowerGUI.Engine.Shell
 						info.MemberType == System.Management.Automation.PSMemberTypes.AliasProperty)
 							list.Add(info.Name);
 				}
+				m_PropNames = list.ToArray();
 			} 
 			catch(System.Management.Automation.PipelineStoppedException)
 			{
@@ -94,7 +95,7 @@ namespace Quest.PowerGUI.Engine.Shell
 				//accessing the pipeline when its closed
 			}
 			// If the pipeline stopped or closed partway, the names gathered so far are returned,
-			// possibly an empty list.
+			// possibly an empty list, and are not cached.
 			return list;
 		}
 		
@@ -119,8 +120,10 @@ namespace Quest.PowerGUI.Engine.Shell
 					try
 					{
 						// A plain cast, so a value of another type (an int asked for as string)
-						// gives default(T) rather than an error.
-						result = (T)member.Value;
+						// gives default(T) rather than an error; so does a null value.
+						object value = member.Value;
+						if(value != null)
+							result = (T)value;
 					} 
 					catch(InvalidCastException){}
 				}

@@ -403,8 +403,9 @@ namespace Quest.PowerGUI.Engine.Shell
                         if (sb is MonadCommand)
                         {
                             // The action script block is bound to $a and called with & after the
-                            // command pipeline, so its parameters can be passed after it.
-                            script = string.Format("$a = {2};{0}{1}{3}| &$a {4} {5}", Environment.NewLine, sb, action.AsVariable(),  select != null ? " | " + select : string.Empty, action.GetParameters(), sort != null ? " | " + sort : string.Empty);
+                            // command pipeline, so its parameters can be passed after it. Order:
+                            // command | sort | select | action.
+                            script = string.Format("$a = {2};{0}{1}{5}{3}| &$a {4}", Environment.NewLine, sb, action.AsVariable(),  select != null ? " | " + select : string.Empty, action.GetParameters(), sort != null ? " | " + sort : string.Empty);
                         }
                         else
                         {

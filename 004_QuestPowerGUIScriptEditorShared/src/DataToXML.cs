@@ -403,8 +403,8 @@ namespace Quest.PowerGUI.ScriptEditor.Shared
             }
             foreach (ExampleInfo example in data)
             {
-                ExampleDataToFile(example, leaveTemplateLink);
-                leaveTemplateLink = true;
+                // A skipped example leaves the template for the next one.
+                leaveTemplateLink |= ExampleDataToFile(example, leaveTemplateLink);
             }
         }
 
@@ -412,14 +412,14 @@ namespace Quest.PowerGUI.ScriptEditor.Shared
         /// Fill examples secion(CmdHelp)
         /// </summary>
 
-        private void ExampleDataToFile(ExampleInfo data, bool IsNeedNewNode)
+        private bool ExampleDataToFile(ExampleInfo data, bool IsNeedNewNode)
         {
             if (data == null)
-                return;
+                return false;
 
             // An example that lacks code, title or remarks is skipped entirely.
             if (data.Code == null || data.Title == null || data.Remarks == null)
-                return;
+                return false;
 
             XmlNodeList itemsList = m_xmlDoc.GetElementsByTagName(EXAM_TAG_NAME);
             XmlNode itemNode = itemsList.Item(0);
@@ -429,6 +429,9 @@ namespace Quest.PowerGUI.ScriptEditor.Shared
             {
                 newNode = itemNode.Clone();
                 itemsList.Item(0).ParentNode.AppendChild(newNode);
+                // The copy keeps one code line as the prototype for its own lines.
+                while (newNode.ChildNodes[1].ChildNodes.Count > 1)
+                    newNode.ChildNodes[1].RemoveChild(newNode.ChildNodes[1].LastChild);
             }
             else
             {
@@ -448,6 +451,7 @@ namespace Quest.PowerGUI.ScriptEditor.Shared
                 remarks += desc;
 
             remarksNode.InnerText = remarks;
+            return true;
         }
 
         /// <summary>

@@ -198,7 +198,14 @@ namespace Quest.PowerGUI.ScriptEditor.Shared
                 // The current page moves to the forward history, and Prepare reads the top back
                 // entry before it is removed.
                 m_NextLinks.Add(m_CurrentData);
-                File.Delete(m_Path);                
+                try
+                {
+                    // As in UpdateData, a failed delete is ignored.
+                    File.Delete(m_Path);
+                }
+                catch
+                {
+                }
                 Prepare(m_BackLinks[m_BackLinks.Count - 1]);
                 m_BackLinks.RemoveAt(m_BackLinks.Count -1);
             }
@@ -217,7 +224,14 @@ namespace Quest.PowerGUI.ScriptEditor.Shared
                 // This mirrors going back: the current page moves to the back history, and the top
                 // forward entry is shown and then removed.
                 m_BackLinks.Add(m_CurrentData);
-                File.Delete(m_Path);
+                try
+                {
+                    // As in UpdateData, a failed delete is ignored.
+                    File.Delete(m_Path);
+                }
+                catch
+                {
+                }
                 Prepare(m_NextLinks[m_NextLinks.Count - 1]);
                 m_NextLinks.RemoveAt(m_NextLinks.Count -1);
             }

@@ -31,8 +31,14 @@ namespace Quest.PowerGUI.ScriptEditor.Shared
         /// </summary>
         Debug = 3,
 
+        /// <summary>
+        /// ReadAsSecureString
+        /// </summary>
         ReadAsSecureString = 4,
 
+        /// <summary>
+        /// ClearOutput
+        /// </summary>
         ClearOutput = 5
     }
 

@@ -32,7 +32,8 @@ namespace Quest.PowerGUI.ScriptEditor.Shared
                 {
                     // Records keep their name, and their value is wrapped unless it already is a
                     // wrapper. Any other item gets a bracketed index name, so the item at position
-                    // 2 shows as "[2]".
+                    // 2 shows as "[2]"; each item adds one entry, so the count so far is its
+                    // position.
                     GridRecord c = o as GridRecord;
                     if (c != null)
                     {
@@ -46,7 +47,7 @@ namespace Quest.PowerGUI.ScriptEditor.Shared
                             List.Add(new GridRecord(c.Name, new MonadObjectWrapper(MonadObject.AsMonadObject(c.Value))));
                     }
                     else
-                        List.Add(new GridRecord("[" + col.IndexOf(o) + "]", new MonadObjectWrapper(MonadObject.AsMonadObject(o))));
+                        List.Add(new GridRecord("[" + List.Count + "]", new MonadObjectWrapper(MonadObject.AsMonadObject(o))));
                 }
             }
         }

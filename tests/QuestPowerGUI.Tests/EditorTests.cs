@@ -68,6 +68,14 @@ namespace Quest.PowerGUI.Tests
                 buttons[1].PerformClick();
                 Assert.Equal("See also", Texts(Page(window), "title")[0]);
                 Assert.False(buttons[1].Enabled);
+
+                // Each example shows its own code lines only.
+                window.UpdateData(new CmdLetHelpInformer(help.Details, help.Description, help.Syntax, help.Parameters, help.InputTypes, help.ReturnValues, help.AlertSet, new List<ExampleInfo>
+                {
+                    new ExampleInfo("First", null, "line 1\r\nline 2", new[] { "Two lines." }),
+                    new ExampleInfo("Second", null, "only line", new[] { "One line." })
+                }, help.RelatedLinks));
+                Assert.Equal(new[] { "line 1line 2", "only line" }, Texts(Page(window), "code"));
             }
         }
 

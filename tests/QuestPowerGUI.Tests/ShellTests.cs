@@ -53,6 +53,8 @@ namespace Quest.PowerGUI.Tests
                 Assert.Contains("FullName", TestSettings.Columns(table));
                 IList<MonadObject> objects = (IList<MonadObject>)table.ExtendedProperties[MonadShell.MonadObjectsKey];
                 Assert.IsType<DirectoryInfo>(objects[0].InternalObject.BaseObject);
+                // A value-type property whose value is null reads as its default.
+                Assert.Equal(0, MonadObject.AsMonadObject(new KeyValuePair<string, int?>("size", null)).GetProperty<int>("Value"));
             }
         }
 
@@ -154,6 +156,19 @@ namespace Quest.PowerGUI.Tests
                 }));
                 Assert.Equal(EngineStatusEnum.Started, part.Next().Status);
                 Assert.Equal(new object[] { "a1.txt", "b.txt" }, Column((DataTable)part.Next().Data[MonadCommandInvoker.ResultKey], "Name"));
+
+                // The sort runs on the input before the action, whose output holds the names alone.
+                MonadCommand bySize = new MonadCommand("sort-object");
+                bySize.Parameters.Add(new MonadCommandParameter("Property", "Length"));
+                part.Dispatcher.SendMessage(new HostPartEventArgs(new Dictionary<string, object>
+                {
+                    { Script, new MonadScriptBlock("get-childitem " + dir) },
+                    { Input, input },
+                    { Sorting, bySize },
+                    { Action, new MonadScriptBlock("param($min = 2) $input | where { $_.Length -gt $min } | select-object -property Name") }
+                }));
+                Assert.Equal(EngineStatusEnum.Started, part.Next().Status);
+                Assert.Equal(new object[] { "b.txt", "a1.txt" }, Column((DataTable)part.Next().Data[MonadCommandInvoker.ResultKey], "Name"));
 
                 part.Dispatcher.SendMessage(new HostPartEventArgs(new Dictionary<string, object> { { Script, new MonadScriptBlock("no-such-command") } }));
                 Assert.Equal(EngineStatusEnum.Started, part.Next().Status);

@@ -183,7 +183,7 @@ namespace Quest.PowerGUI.Engine.Shared
                 var inDouble = false;
                 var tmp = string.Empty;
 
-                for (var i = 0; i < reParams[0].Value.Length - 1; i++)
+                for (var i = 0; i < reParams[0].Value.Length; i++)
                 {
                     // Parentheses inside quoted text are not counted. Each flag flips on its quote
                     // character only while the other kind of quote is closed.

@@ -24,12 +24,15 @@ namespace Quest.PowerGUI.Engine.Shared
             {
                 // "meta_class" selects class definitions, not instances, from the namespace given
                 // at construction.
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher(new ManagementScope(m_Namespace), new WqlObjectQuery(@"select * from meta_class"), null);
-                m_WMIClasses = new List<WMIClass>();
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(new ManagementScope(m_Namespace), new WqlObjectQuery(@"select * from meta_class"), null))
+                using (ManagementObjectCollection found = searcher.Get())
+                {
+                    m_WMIClasses = new List<WMIClass>();
 
-                foreach (ManagementClass mo in searcher.Get())
-                {                    
-                    m_WMIClasses.Add(new WMIClass(mo));
+                    foreach (ManagementClass mo in found)
+                    {                    
+                        m_WMIClasses.Add(new WMIClass(mo));
+                    }
                 }
             }
 
@@ -37,7 +40,7 @@ namespace Quest.PowerGUI.Engine.Shared
         }
 
         /// <summary>
-        /// Gets a list of WMIClass objects.
+        /// Gets a list of WMIClass objects; empty, and not kept, until GetWMIClasses has run.
         /// </summary>
         public IList<WMIClass> WMIClasses
         {
@@ -45,7 +48,7 @@ namespace Quest.PowerGUI.Engine.Shared
             {
                 if (m_WMIClasses == null)
                 {
-                    m_WMIClasses = new List<WMIClass>();
+                    return new List<WMIClass>();
                 }
 
                 return m_WMIClasses;

@@ -109,8 +109,8 @@ namespace Quest.PowerGUI.Configuration.XML
 
         public void RemoveFrom(int index)
         {
-            if (m_Items != null && 
-                m_Items.Count > index)
+            // Reading Items first builds the typed list from the loaded items.
+            if (((IContainer)this).Items.Count > index)
             {
                 m_Items.RemoveRange(index, m_Items.Count - index);
             }

@@ -27,8 +27,15 @@ namespace Quest.PowerGUI.UI.WinForm {
             System.Windows.Forms.Application.Run(this);
         }
 
+        /// <summary>
+        /// Hide may come from another thread while Show's message loop runs, so the form is
+        /// closed on its own thread.
+        /// </summary>
         void IViewPart.Hide() {
-            Close();
+            if(InvokeRequired)
+                Invoke(new MethodInvoker(Close));
+            else
+                Close();
         }
 
         void IHostPart.Initialize(SettingsManager settings) {

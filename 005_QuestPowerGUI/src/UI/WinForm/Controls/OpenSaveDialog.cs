@@ -129,8 +129,9 @@ namespace Quest.PowerGUI.UI.WinForm.Controls
                     // extract the returned fileNames.
                     // if the user selected multiple files with the Shift or Ctrl keys, the first filename in the list is the directory, followed by the 
                     // list of file names in the directory
-                    // A single, explicitly selected file is returned as the whole path
-                    FileName = new string(achFile).TrimEnd(new char[] { '\0' });
+                    // A single, explicitly selected file is returned as the whole path, up to its
+                    // terminating null; a longer seeded name may still follow it in the buffer
+                    FileName = new string(achFile).Split('\0')[0];
                     iReturn = DialogResult.OK;
                 }
             }

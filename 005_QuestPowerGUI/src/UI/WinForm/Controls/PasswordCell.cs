@@ -12,10 +12,10 @@ namespace Quest.PowerGUI.UI.WinForm.Controls
     {
         public PasswordCell()
         {
-            PasswordEditingCtrl passwordCtrl = new PasswordEditingCtrl();
             // A temporary editing control supplies the system password character, so the masked
             // display matches the character used while editing.
-            m_passwordChar = passwordCtrl.PasswordChar;
+            using (PasswordEditingCtrl passwordCtrl = new PasswordEditingCtrl())
+                m_passwordChar = passwordCtrl.PasswordChar;
         }
 
         private char m_passwordChar;

@@ -37,8 +37,9 @@ namespace Quest.PowerGUI.UI.WinForm.Controls
                 throw new ArgumentNullException();
 
             // The size is taken even when maximized, so it holds the maximized bounds rather than
-            // the restored size.
-            item.Size = form.Size;
+            // the restored size; a minimized form keeps the size saved before.
+            if (form.WindowState != System.Windows.Forms.FormWindowState.Minimized)
+                item.Size = form.Size;
             item.Maximize = form.WindowState == System.Windows.Forms.FormWindowState.Maximized;
         }
     }
