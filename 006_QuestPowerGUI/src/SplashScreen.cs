@@ -43,7 +43,8 @@ namespace Quest.PowerGUI
         }
 
         /// <summary>
-        /// Hides the view on its own thread, once the view can take calls from others.
+        /// Hides the view, which closes itself on its own thread, once it can take calls from
+        /// others.
         /// </summary>
         public void Dispose()
         {
@@ -56,14 +57,7 @@ namespace Quest.PowerGUI
             }
             if (m_Thread.IsAlive)
             {
-                if (view != null)
-                {
-                    view.Invoke(new Action(m_View.Hide), null);
-                }
-                else
-                {
-                    m_View.Hide();
-                }
+                m_View.Hide();
                 m_Thread.Join();
             }
         }
