@@ -41,11 +41,12 @@ namespace Quest.PowerGUI.Tests
             Assert.True(step == steps.Length, "stopped at step " + step);
         }
 
-        internal static T Find<T>(Control root) where T : Control
+        internal static T Find<T>(Control root, Func<T, bool> match = null) where T : Control
         {
             foreach (Control c in root.Controls)
             {
-                T found = c as T ?? Find<T>(c);
+                T found = c as T;
+                if (found == null || (match != null && !match(found))) found = Find<T>(c, match);
                 if (found != null) return found;
             }
             return null;
@@ -150,17 +151,7 @@ namespace Quest.PowerGUI.Tests
 
         private static ExecutableAction PaneAction(MainForm main, string caption)
         {
-            foreach (DropDownPanelCtrl panel in main.ActionsCtrl.Panels)
-            {
-                foreach (Control part in panel.Controls)
-                {
-                    foreach (Control c in part.Controls)
-                    {
-                        if (c is LinkLabel && c.Text == caption) return (ExecutableAction)c.Tag;
-                    }
-                }
-            }
-            return null;
+            return (ExecutableAction)Find<LinkLabel>(main.ActionsCtrl, l => l.Text == caption).Tag;
         }
 
         [Fact]
